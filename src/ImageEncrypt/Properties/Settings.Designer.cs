@@ -48,5 +48,17 @@ namespace ImageEncrypt.Properties {
                 this["verificationCode"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public int languageIndex {
+            get {
+                return ((int)(this["languageIndex"]));
+            }
+            set {
+                this["languageIndex"] = value;
+            }
+        }
     }
 }
