@@ -193,7 +193,10 @@ namespace ImageEncrypt
 
             threadImg = new Thread(new ParameterizedThreadStart(ThreadImgProcess));
             if (!threadImg.IsAlive)
+            {
                 threadImg.Start(td);
+                buttonCancel.IsEnabled = true;
+            }
         }
 
         private void decropy()
@@ -209,7 +212,10 @@ namespace ImageEncrypt
 
             threadImg = new Thread(new ParameterizedThreadStart(ThreadImgProcess));
             if (!threadImg.IsAlive)
+            {
                 threadImg.Start(td);
+                buttonCancel.IsEnabled = true;
+            }
 
         }
 
