@@ -74,29 +74,37 @@ namespace ImageEncrypt
             {
                 if (this.sortValue < other.sortValue)
                     return -1;
-                return 1;
+                return this.sortValue > other.sortValue ? 1 : 0;
             }
         }
 
         public static BitmapSource randomSwap(BitmapSource bmp, ulong seed)
         {
-            int stride = (bmp.Format.BitsPerPixel) * bmp.PixelWidth / 8;
+            int stride = ((bmp.Format.BitsPerPixel) * bmp.PixelWidth + 7) / 8;
             byte[] pixels = new byte[bmp.PixelHeight * stride];
             bmp.CopyPixels(pixels, stride, 0);
 
             List<int> lst = getRandomSequence(seed, bmp.PixelWidth * bmp.PixelHeight);
-            pixels = randomSwap(pixels, lst,bmp.Format.BitsPerPixel);
+            pixels = randomSwap(pixels, lst,bmp.Format.BitsPerPixel, bmp.PixelWidth);
 
-            bmp = CreateBmp(pixels, bmp.Format.BitsPerPixel, bmp.PixelWidth, bmp.PixelHeight, stride);
+            bmp = CreateBmp(pixels, bmp.Format, bmp.Palette, bmp.PixelWidth, bmp.PixelHeight, stride);
 
             return bmp;         
         }
 
-        public static byte[] randomSwap(byte[] bs, List<int> lstIndex,int bitsPerPixel)
+        public static byte[] randomSwap(byte[] bs, List<int> lstIndex,int bitsPerPixel,int pixelWidth)
         {
             int step = bitsPerPixel / 8;
 
             byte[] ret = new byte[bs.Length];
+
+            // 1, 2 and 4 bit pixels share a byte: move them bit by bit
+            if (step == 0)
+            {
+                for (int k = 0; k < lstIndex.Count; ++k)
+                    copyPixelBits(bs, lstIndex[k], ret, k, bitsPerPixel, pixelWidth);
+                return ret;
+            }
 
             int i = 0;
             while (i<bs.Length)
@@ -115,22 +123,29 @@ namespace ImageEncrypt
 
         public static BitmapSource randomSwapReverseTif(BitmapSource bmp, ulong password)
         {
-            int stride = (bmp.Format.BitsPerPixel) * bmp.PixelWidth / 8;
+            int stride = ((bmp.Format.BitsPerPixel) * bmp.PixelWidth + 7) / 8;
             byte[] pixels = new byte[bmp.PixelHeight * stride];
             bmp.CopyPixels(pixels, stride, 0);
 
             List<int> lst = getRandomSequence(password, bmp.PixelWidth * bmp.PixelHeight);
-            pixels = randomSwapReverse(pixels, lst,bmp.Format.BitsPerPixel);
-            bmp = CreateBmp(pixels, bmp.Format.BitsPerPixel, bmp.PixelWidth, bmp.PixelHeight, stride);
+            pixels = randomSwapReverse(pixels, lst,bmp.Format.BitsPerPixel, bmp.PixelWidth);
+            bmp = CreateBmp(pixels, bmp.Format, bmp.Palette, bmp.PixelWidth, bmp.PixelHeight, stride);
 
             return bmp;
         }
 
-        static byte[] randomSwapReverse(byte[] bs,List<int> lstIndex,int bitsPerPixel)
+        static byte[] randomSwapReverse(byte[] bs,List<int> lstIndex,int bitsPerPixel,int pixelWidth)
         {
             int step = bitsPerPixel / 8;
 
             byte[] ret = new byte[bs.Length];
+
+            if (step == 0)
+            {
+                for (int k = 0; k < lstIndex.Count; ++k)
+                    copyPixelBits(bs, k, ret, lstIndex[k], bitsPerPixel, pixelWidth);
+                return ret;
+            }
 
             int i = 0;
             while (i < bs.Length)
@@ -147,40 +162,20 @@ namespace ImageEncrypt
             return ret;
         }
 
-        static BitmapSource CreateBmp(byte[] data, int bitsPerPixel,int pixelWidth,int pixelHeight,int stride)
+        // Copies pixel srcIndex of src to pixel dstIndex of dst.
+        // Each row is padded to whole bytes, and the first pixel of a byte is in its highest bits.
+        static void copyPixelBits(byte[] src, int srcIndex, byte[] dst, int dstIndex, int bitsPerPixel, int pixelWidth)
         {
-            BitmapSource bmp = null;
+            int stride = (bitsPerPixel * pixelWidth + 7) / 8;
+            int srcBit = srcIndex / pixelWidth * stride * 8 + srcIndex % pixelWidth * bitsPerPixel;
+            int dstBit = dstIndex / pixelWidth * stride * 8 + dstIndex % pixelWidth * bitsPerPixel;
+            int value = (src[srcBit / 8] >> (8 - bitsPerPixel - srcBit % 8)) & ((1 << bitsPerPixel) - 1);
+            dst[dstBit / 8] |= (byte)(value << (8 - bitsPerPixel - dstBit % 8));
+        }
 
-            if (bitsPerPixel == 1)
-            {
-                bmp = BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, PixelFormats.BlackWhite, null, data, stride);
-            }
-            else if (bitsPerPixel == 2)
-            {
-                bmp = BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, PixelFormats.Gray2, null, data, stride);
-            }
-            else if (bitsPerPixel == 8)
-            {
-                bmp = BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, PixelFormats.Gray8, null, data, stride);
-            }
-            else if (bitsPerPixel == 16)
-            {
-                bmp = BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, PixelFormats.Gray16, null, data, stride);
-            }
-            else if (bitsPerPixel == 24)
-            {
-                bmp = BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, PixelFormats.Bgr24, null, data, stride);
-            }
-            else if (bitsPerPixel == 32)
-            {
-                bmp = BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, PixelFormats.Bgr32, null, data, stride);
-            }
-            else if (bitsPerPixel == 48)
-            {
-                bmp = BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, PixelFormats.Rgb48, null, data, stride);
-            }
-
-            return bmp;
+        static BitmapSource CreateBmp(byte[] data, PixelFormat format, BitmapPalette palette, int pixelWidth,int pixelHeight,int stride)
+        {
+            return BitmapSource.Create(pixelWidth, pixelHeight, 0, 0, format, palette, data, stride);
         }
 
         public static bool checkVerificationCode()
