@@ -149,7 +149,7 @@ namespace ImageEncrypt
 
             string inputDir = textInputPath.Text;
             var fileInfo = new FileInfo(textInputPath.Text);
-            if (fileInfo.Extension.Length > 0)
+            if (fileInfo.Exists)
                 inputDir = fileInfo.Directory.ToString();
             if (inputDir.Equals(textOutPath.Text))
             {
@@ -181,9 +181,11 @@ namespace ImageEncrypt
             }
 
             ulong password = 0;
-            ulong.TryParse(textPassword.Password, out password);
-
-            
+            if (!ulong.TryParse(textPassword.Password, out password))
+            {
+                System.Windows.MessageBox.Show(TryFindResource("msgInvalidPassword") as string);
+                return;
+            }
 
             ThreadData td = new ThreadData();
             td.inputPath = textInputPath.Text;
@@ -191,9 +193,9 @@ namespace ImageEncrypt
             td.outPath = textOutPath.Text;
             td.decrypt = false;
 
-            threadImg = new Thread(new ParameterizedThreadStart(ThreadImgProcess));
-            if (!threadImg.IsAlive)
+            if (threadImg == null || !threadImg.IsAlive)
             {
+                threadImg = new Thread(new ParameterizedThreadStart(ThreadImgProcess));
                 threadImg.Start(td);
                 buttonCancel.IsEnabled = true;
             }
@@ -210,9 +212,9 @@ namespace ImageEncrypt
             td.outPath = textOutPath.Text;
             td.decrypt = true;
 
-            threadImg = new Thread(new ParameterizedThreadStart(ThreadImgProcess));
-            if (!threadImg.IsAlive)
+            if (threadImg == null || !threadImg.IsAlive)
             {
+                threadImg = new Thread(new ParameterizedThreadStart(ThreadImgProcess));
                 threadImg.Start(td);
                 buttonCancel.IsEnabled = true;
             }
@@ -229,7 +231,7 @@ namespace ImageEncrypt
 
             FileInfo fileInfo = new FileInfo(path);
 
-            if (fileInfo.Extension.Length > 0)
+            if (fileInfo.Exists)
             {
                 encryptDecryptFile(fileInfo.FullName, outPath, password, decrypt);
                 // Finish
@@ -256,7 +258,7 @@ namespace ImageEncrypt
                 for (int i = 0; i < fileFilter.Count; i++)
                 {
                     string filt = fileFilter[i];
-                    IEnumerable<FileInfo> tmp1 = filesInDir.Where(s => s.FullName.EndsWith(filt));
+                    IEnumerable<FileInfo> tmp1 = filesInDir.Where(s => s.FullName.EndsWith(filt, StringComparison.OrdinalIgnoreCase));
                     if (fileImg == null)
                     {
                         fileImg = tmp1;
@@ -298,10 +300,11 @@ namespace ImageEncrypt
         {
             FileInfo fileInfo = new FileInfo(filePath);
             string ext = fileInfo.Extension;
-            if (ext.Equals(".tif") == false && ext.Equals(".tiff") == false)
+            if (ext.Equals(".tif", StringComparison.OrdinalIgnoreCase) == false && ext.Equals(".tiff", StringComparison.OrdinalIgnoreCase) == false)
             {
                 System.Drawing.Image img = System.Drawing.Image.FromFile(filePath);
                 img.Save("tmp.tif", System.Drawing.Imaging.ImageFormat.Tiff);
+                img.Dispose();
                 filePath = "tmp.tif";
             }
 
@@ -310,6 +313,7 @@ namespace ImageEncrypt
             TiffBitmapDecoder decoder = new TiffBitmapDecoder(imageStreamSource,
                      BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             BitmapSource bmp = decoder.Frames[0];
+            bmp.Freeze();
 
             this.Dispatcher.Invoke(new Action(() =>
             {
@@ -322,7 +326,7 @@ namespace ImageEncrypt
             else
                 bmpProcessed = Glb.randomSwap(bmp, password);
 
-            string fileName = fileInfo.Name.Replace(fileInfo.Extension, "");
+            string fileName = System.IO.Path.GetFileNameWithoutExtension(fileInfo.Name);
             string outFile = System.IO.Path.Combine(outPath, fileName + ".tif");
             TiffBitmapEncoder encoder = new
                 TiffBitmapEncoder();
@@ -337,6 +341,7 @@ namespace ImageEncrypt
             TiffBitmapDecoder decoder2 = new TiffBitmapDecoder(imageStreamSource2,
                 BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             BitmapSource bmp3 = decoder2.Frames[0];
+            bmp3.Freeze();
             this.Dispatcher.Invoke(new Action(() =>
               {
                   imageProcessed.Source = bmp3;

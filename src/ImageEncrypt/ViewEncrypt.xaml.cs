@@ -39,7 +39,7 @@ namespace ImageEncrypt
             for (int i = 0; i < fileFilter.Count; i++)
             {
                 string filt = fileFilter[i];
-                IEnumerable<FileInfo> tmp1 = filesInDir.Where(s => s.FullName.EndsWith(filt));
+                IEnumerable<FileInfo> tmp1 = filesInDir.Where(s => s.FullName.EndsWith(filt, StringComparison.OrdinalIgnoreCase));
                 if (filteredFiles == null)
                 {
                     filteredFiles = tmp1;
@@ -67,6 +67,7 @@ namespace ImageEncrypt
             BitmapSource bmp = decoder.Frames[0];
 
             bmpDecrypted = Glb.randomSwapReverseTif(bmp, password);
+            imageStreamSource.Close();
 
             image.Source = bmpDecrypted;
         }

@@ -158,7 +158,7 @@ namespace RandomSequence
             {
                 if (this.sortValue < other.sortValue)
                     return -1;
-                return 1;
+                return this.sortValue > other.sortValue ? 1 : 0;
             }
         }
 
