@@ -163,16 +163,16 @@ namespace ImageEncrypt
             // encrypt
             if (comboMethod.SelectedIndex == 0)
             {
-                encropy();
+                encrypt();
             }
             // decrypt
             else if (comboMethod.SelectedIndex == 1)
             {
-                decropy();
+                decrypt();
             }
         }
 
-        private void encropy()
+        private void encrypt()
         {
             if (!textPassword.Password.Equals(textPasswordCheck.Password))
             {
@@ -201,7 +201,7 @@ namespace ImageEncrypt
             }
         }
 
-        private void decropy()
+        private void decrypt()
         {
             ulong password = 0;
             ulong.TryParse(textPassword.Password, out password);
