@@ -82,9 +82,9 @@ namespace ImageEncrypt
 
         private void buttonSelectFile_Click(object sender, RoutedEventArgs e)
         {
-            string tmpFile = TryFindResource("image") as string;
+            string imageText = TryFindResource("image") as string;
             Microsoft.Win32.OpenFileDialog openDlg = new Microsoft.Win32.OpenFileDialog();
-            openDlg.Filter = tmpFile + "(*.bmp;*.jpg;*.png;*.tif)|*.bmp;*.jpg;*.png;*.tif;*.tiff";
+            openDlg.Filter = imageText + "(*.bmp;*.jpg;*.png;*.tif)|*.bmp;*.jpg;*.png;*.tif;*.tiff";
 
             if ((bool)openDlg.ShowDialog())
             {
@@ -237,8 +237,8 @@ namespace ImageEncrypt
                 // Finish
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    string tmpFile = TryFindResource("msgProcessingImg") as string;
-                    textStatus.Text = tmpFile + " " + fileInfo.Name;
+                    string msg = TryFindResource("msgProcessingImg") as string;
+                    textStatus.Text = msg + " " + fileInfo.Name;
                 }));
             }
             else
@@ -258,14 +258,14 @@ namespace ImageEncrypt
                 for (int i = 0; i < fileFilter.Count; i++)
                 {
                     string filt = fileFilter[i];
-                    IEnumerable<FileInfo> tmp1 = filesInDir.Where(s => s.FullName.EndsWith(filt, StringComparison.OrdinalIgnoreCase));
+                    IEnumerable<FileInfo> filesWithExt = filesInDir.Where(s => s.FullName.EndsWith(filt, StringComparison.OrdinalIgnoreCase));
                     if (fileImg == null)
                     {
-                        fileImg = tmp1;
+                        fileImg = filesWithExt;
                     }
                     else
                     {
-                        fileImg = fileImg.Concat(tmp1);
+                        fileImg = fileImg.Concat(filesWithExt);
                     }
                 }
 
@@ -278,8 +278,8 @@ namespace ImageEncrypt
                     count++;
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        string tmpFile = TryFindResource("msgProcessingImg") as string;
-                        textStatus.Text = tmpFile + " [" + count.ToString() + "/" + fileImg.Count().ToString() + "]：" + file.Name;
+                        string msg = TryFindResource("msgProcessingImg") as string;
+                        textStatus.Text = msg + " [" + count.ToString() + "/" + fileImg.Count().ToString() + "]：" + file.Name;
                         progressbarPercent.Value = count * 100 / fileImg.Count();
                     }));
                 }
@@ -288,8 +288,8 @@ namespace ImageEncrypt
             // Finish
             this.Dispatcher.Invoke(new Action(() =>
             {
-                string tmpFile = TryFindResource("msgProcessingCompleted") as string;
-                textStatus.Text = tmpFile;
+                string msg = TryFindResource("msgProcessingCompleted") as string;
+                textStatus.Text = msg;
                 progressbarPercent.Value = 100;
                 buttonCancel.IsEnabled = false;
             }));
@@ -340,19 +340,19 @@ namespace ImageEncrypt
                 FileAccess.Read, FileShare.Read);
             TiffBitmapDecoder decoder2 = new TiffBitmapDecoder(imageStreamSource2,
                 BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-            BitmapSource bmp3 = decoder2.Frames[0];
-            bmp3.Freeze();
+            BitmapSource bmpSaved = decoder2.Frames[0];
+            bmpSaved.Freeze();
             this.Dispatcher.Invoke(new Action(() =>
               {
-                  imageProcessed.Source = bmp3;
+                  imageProcessed.Source = bmpSaved;
               }));
 
             Thread.Sleep(200);
             imageStreamSource.Close();
             imageStreamSource2.Close();
-            FileInfo imgPdfTmp = new FileInfo("tmp.tif");
-            if (imgPdfTmp.Exists)
-                imgPdfTmp.Delete();
+            FileInfo imgTmp = new FileInfo("tmp.tif");
+            if (imgTmp.Exists)
+                imgTmp.Delete();
         }
 
         private void buttonSelectViewFile_Click(object sender, RoutedEventArgs e)
@@ -362,8 +362,8 @@ namespace ImageEncrypt
 
 
             Microsoft.Win32.OpenFileDialog openDlg = new Microsoft.Win32.OpenFileDialog();
-            string tmpFile = TryFindResource("image") as string;
-            openDlg.Filter = tmpFile + "(*.tif)|*.tif";
+            string imageText = TryFindResource("image") as string;
+            openDlg.Filter = imageText + "(*.tif)|*.tif";
 
             if ((bool)openDlg.ShowDialog())
             {
@@ -415,9 +415,9 @@ namespace ImageEncrypt
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            FileInfo imgPdfTmp = new FileInfo("tmp.tif");
-            if (imgPdfTmp.Exists)
-                imgPdfTmp.Delete();
+            FileInfo imgTmp = new FileInfo("tmp.tif");
+            if (imgTmp.Exists)
+                imgTmp.Delete();
         }
 
         private void MenuLanguageEN_Click(object sender, RoutedEventArgs e)

@@ -39,14 +39,14 @@ namespace ImageEncrypt
             for (int i = 0; i < fileFilter.Count; i++)
             {
                 string filt = fileFilter[i];
-                IEnumerable<FileInfo> tmp1 = filesInDir.Where(s => s.FullName.EndsWith(filt, StringComparison.OrdinalIgnoreCase));
+                IEnumerable<FileInfo> filesWithExt = filesInDir.Where(s => s.FullName.EndsWith(filt, StringComparison.OrdinalIgnoreCase));
                 if (filteredFiles == null)
                 {
-                    filteredFiles = tmp1;
+                    filteredFiles = filesWithExt;
                 }
                 else
                 {
-                    filteredFiles = filteredFiles.Concat(tmp1);
+                    filteredFiles = filteredFiles.Concat(filesWithExt);
                 }
             }
             lstFile = new List<FileInfo>();
