@@ -410,7 +410,6 @@ namespace ImageEncrypt
 
         private void textInputPath_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int length = textInputPath.Text.Length;
         }
 
         private void Window_Closed(object sender, EventArgs e)

@@ -225,7 +225,6 @@ namespace ImageEncrypt
 
         private void imageSave_Click(object sender, RoutedEventArgs e)
         {
-            string tmpFile = TryFindResource("image") as string;
             Microsoft.Win32.SaveFileDialog saveDlg = new Microsoft.Win32.SaveFileDialog();
             saveDlg.Filter = "*.jpg|*.jpg|*.bmp|*.bmp|*.tif|*.tif";
 
